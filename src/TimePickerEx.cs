@@ -464,6 +464,21 @@ namespace Extended
 			this.AjustarDatos();
 			if (this.ValueChanged != null) this.ValueChanged(this,new EventArgs());
 		}
+		public void OnTimeBoxGotFocus(TextBox sender)
+		{
+			this.RecopilaDatos();
+			if (sender == this._tBoxHoras)
+				this.MostrarSelector(Extended.TimePickerEx.SELECTOR_HORAS, this._horas);
+			else if (sender == this._tBoxMinutos)
+				this.MostrarSelector(Extended.TimePickerEx.SELECTOR_MINUTOS, this._minutos);
+			else if (sender == this._tBoxSegundos)
+				this.MostrarSelector(Extended.TimePickerEx.SELECTOR_SEGUNDOS, this._segundos);
+		}
+		public void OnTimeBoxValueChanged(TextBox sender)
+		{
+			this.RecopilaDatos();
+			this.OnCambioValores();
+		}
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			Graphics g = e.Graphics;

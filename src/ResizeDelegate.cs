@@ -1,0 +1,4 @@
+namespace Extended
+{
+	public delegate void ResizeDelegate(object _value);
+}

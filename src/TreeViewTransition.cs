@@ -1,0 +1,8 @@
+namespace Extended
+{
+	public enum TreeViewTransition
+	{
+		None,
+		Slide
+	}
+}
