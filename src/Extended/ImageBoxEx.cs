@@ -40,6 +40,7 @@ namespace Extended
             _borderStyle = BorderStyle.None;
 
             Animar = false;
+            TiempoAnimacion = 500;
             _controlAnimacion = new ControlHilo();
             _controlAnimacion.Funcionando = false;
             _controlAnimacion.Libre = true;
