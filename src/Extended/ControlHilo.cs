@@ -3,7 +3,7 @@ using System;
 namespace Extended
 {
     // Estado que un control comparte con su hilo de trabajo
-    public class ControlHilo
+    internal class ControlHilo
     {
         public volatile bool Funcionando;
         public volatile bool Libre;

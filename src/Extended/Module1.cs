@@ -2,7 +2,7 @@ using System;
 
 namespace Extended
 {
-    public static class Module1
+    internal static class Module1
     {
         // Añade un elemento al final de la lista
         public static void bq<T>(ref T[] lista, T elemento)
