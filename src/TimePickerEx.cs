@@ -244,7 +244,9 @@ namespace Extended
 						return;
 				}
 
+				this._editandoTrackbar = true;
 				this._trackSelector.Value = valor;
+				this._editandoTrackbar = false;
 
 				if (this._estadoSelector == Extended.TimePickerEx.SELECTOR_NONE)
 				{
@@ -439,7 +441,7 @@ namespace Extended
 
 		public DateTime GetDateTime()
 		{
-			DateTime tmpDate = DateTime.UtcNow;
+			DateTime tmpDate = DateTime.Now;
 			return new DateTime(tmpDate.Year, tmpDate.Month, tmpDate.Day,this.Hora,this.Minuto,this.Segundo);
 		}
 		public void SetDateTime(int h,int m, int s)

@@ -85,7 +85,7 @@ namespace Extended
 					{
 						float ancho;
 						if (this.Dock != DockStyle.Fill)
-							ancho = this.Width;
+							ancho = this.m_realSize;
 						else ancho = 0;
 						float tmp;
 						tmp =(float)(ancho /((float)time));
@@ -95,7 +95,7 @@ namespace Extended
 						{
 							tmp = tmp * 10;
 							this.m_multTime++;
-						} while (Convert.ToInt32(tmp) == 0);
+						} while ((Convert.ToInt32(tmp) == 0) && (ancho > 0));
 						this.m_speed = Convert.ToInt32(tmp);
 					}
 
@@ -187,7 +187,7 @@ namespace Extended
 				this.ResizeControl(new object[] { increment, null, null });
 				size = increment + size;
 
-				if (((increment > 0) && (size >= this.m_realSize)) || ((increment < 0) && (size <= 0))) break;
+				if ((increment == 0) || ((increment > 0) && (size >= this.m_realSize)) || ((increment < 0) && (size <= 0))) break;
 				Thread.Sleep((int)tmpMult);
 			}
 
@@ -201,7 +201,7 @@ namespace Extended
 		public bool FixNodeIcons()
 		{
 			bool ok = false;
-			if ((this.Nodes.Count > 1) && this.ExpandCollapseImages)
+			if ((this.Nodes.Count > 0) && this.ExpandCollapseImages)
 			{
 				for (int i = this.Nodes.Count - 1; i >= 0; i--)
 				{

@@ -1,6 +1,7 @@
 using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -54,6 +55,32 @@ namespace Extended.Tests
             }
         }
 
+        static int Porcentaje(MarqueeEx marquesina)
+        {
+            object control = typeof(MarqueeEx).GetField("m_controlMovimiento", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(marquesina);
+            return (int)control.GetType().GetField("Porcentaje").GetValue(control);
+        }
+
+        [Fact]
+        public void Un_texto_largo_puesto_justo_tras_uno_corto_no_se_desplaza_mas_deprisa()
+        {
+            const string largo = "Un texto bastante más ancho que la marquesina";
+            var marquesina = new MarqueeEx { Width = 100, Height = 20, TiempoMarquesina = 99 };
+            using (Formulario.Muestra(marquesina))
+            {
+                marquesina.TextoMarquesina = largo;
+                // Justo cuando el hilo da un paso y se pone a esperar el siguiente
+                int paso = Porcentaje(marquesina);
+                SpinWait.SpinUntil(() => Porcentaje(marquesina) != paso, 1000);
+                marquesina.TextoMarquesina = "Cabe";
+                marquesina.TextoMarquesina = largo;
+
+                int antes = Porcentaje(marquesina);
+                Formulario.Bombea(1000);
+                Assert.InRange(Porcentaje(marquesina) - antes, 5, 14);
+            }
+        }
+
         [Fact]
         public void Los_textos_temporales_se_muestran_en_orden_y_luego_el_principal()
         {
@@ -74,6 +101,15 @@ namespace Extended.Tests
                 Assert.Equal("Largo", TextoActual(marquesina));
                 marquesina.CancelaTextoTemporal();
                 Assert.Equal("Principal", TextoActual(marquesina));
+
+                // Cancelado uno que aún cuenta, el siguiente dura sus segundos enteros
+                marquesina.NuevoTextoTemporal("Tres", 3);
+                marquesina.NuevoTextoTemporal("Cuatro", 2);
+                Formulario.Bombea(1500);
+                marquesina.CancelaTextoTemporal();
+                Assert.Equal("Cuatro", TextoActual(marquesina));
+                Formulario.Bombea(1500);
+                Assert.Equal("Cuatro", TextoActual(marquesina));
             }
         }
     }

@@ -15,7 +15,7 @@ namespace Extended.Tests
                 Assert.Equal("09", hora._tBoxHoras.Text);
                 Assert.Equal(new TimeSpan(9, 5, 7), hora.Value);
                 Assert.Equal(5, hora.Minuto);
-                Assert.Equal(new TimeSpan(9, 5, 7), hora.GetDateTime().TimeOfDay);
+                Assert.Equal(DateTime.Today.Add(new TimeSpan(9, 5, 7)), hora.GetDateTime());
 
                 hora.SetDateTime(24, 0, 0);
                 Assert.Equal(new TimeSpan(9, 5, 7), hora.Value);
@@ -73,6 +73,12 @@ namespace Extended.Tests
                 Assert.Equal("05", hora._tBoxHoras.Text);
                 Assert.Equal(1, cambios);
                 Assert.Equal(5, hora.Hora);
+
+                // Con el puntero sobre el selector no se oculta: pasar a otra caja no escribe su valor en esta
+                hora.OnMouseHoverSelector();
+                hora._tBoxMinutos.Focus();
+                Assert.Equal(59, hora._trackSelector.Maximum);
+                Assert.Equal(new TimeSpan(5, 0, 0), hora.Value);
             }
         }
     }

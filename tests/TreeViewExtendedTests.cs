@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -20,8 +21,9 @@ namespace Extended.Tests
                 var reloj = Stopwatch.StartNew();
                 izquierda.SetVisibleWithTransition(false, 300);
                 arriba.SetVisibleWithTransition(false, 300);
-                Assert.True(Formulario.Espera(() => !izquierda.Visible && !arriba.Visible, 5000));
+                Assert.True(Formulario.Espera(() => !arriba.Visible, 5000));
                 Assert.True(reloj.ElapsedMilliseconds >= 150);
+                Assert.True(Formulario.Espera(() => !izquierda.Visible, 5000));
                 Assert.True(menorAncho <= 10 && menorAlto <= 10);
 
                 menorAncho = 120;
@@ -41,6 +43,21 @@ namespace Extended.Tests
                 Assert.False(izquierda.Visible);
                 izquierda.SetVisibleWithTransition(true, 300);
                 Assert.True(izquierda.Visible);
+            }
+        }
+
+        [Fact]
+        public void Sin_acoplar_a_un_lado_se_oculta_de_una_vez()
+        {
+            var suelto = new TreeViewExtended { Transition = TreeViewTransition.Slide };
+            var relleno = new TreeViewExtended { Dock = DockStyle.Right, Width = 120, Transition = TreeViewTransition.Slide };
+            using (var form = Formulario.Muestra(suelto, relleno))
+            {
+                relleno.Dock = DockStyle.Fill;
+                suelto.SetVisibleWithTransition(false, 300);
+                // Desde otro hilo, para que un bucle sin fin haga fallar la prueba en vez de pararla
+                Assert.True(Task.Run(() => relleno.SetVisibleWithTransition(false, 300)).Wait(2000));
+                Assert.True(Formulario.Espera(() => !suelto.Visible && !relleno.Visible, 2000));
             }
         }
 
@@ -73,6 +90,14 @@ namespace Extended.Tests
                 arbol.Nodes[0].Collapse();
                 Assert.False(arbol.Nodes[0].IsExpanded);
                 Assert.Equal(0, arbol.Nodes[0].ImageIndex);
+
+                // Con una sola raíz también
+                arbol.Nodes.RemoveAt(1);
+                arbol.ExpandCollapseImages = false;
+                arbol.Nodes[0].Expand();
+                arbol.ExpandCollapseImages = true;
+                Assert.True(arbol.FixNodeIcons());
+                Assert.Equal(1, arbol.Nodes[0].ImageIndex);
             }
         }
 

@@ -204,7 +204,8 @@ namespace Extended
                     var num2 = 10;
                     if (!m_controlTiempo.Libre)
                     {
-                        var num3 = m_controlTiempo.TiempoEspera / 10;
+                        m_controlTiempo.Funcionando = false;
+                        var num3 = m_controlTiempo.TiempoEspera * 1000 / 10;
                         while (num2 > 0)
                         {
                             Thread.Sleep(num3);
@@ -252,7 +253,6 @@ namespace Extended
                     m_textoActual = textoActual;
                     if (!cabeTexto)
                     {
-                        controlHilo.Funcionando = true;
                         var num6 = 10;
                         controlHilo = m_controlMovimiento;
                         if (!controlHilo.Libre)
@@ -268,6 +268,7 @@ namespace Extended
                         }
 
                         m_textoActual = textoActual;
+                        controlHilo.Funcionando = true;
                         ThreadPool.QueueUserWorkItem(HiloDesplazamiento, m_controlMovimiento);
                     }
                     else
