@@ -84,8 +84,8 @@ namespace Extended
         public void NuevoTextoTemporal(string texto, int tiempo)
         {
             m_mutListaTemporal.WaitOne();
-            Module1.bq<string>(ref m_textosTemporales, texto);
-            Module1.bq<int>(ref m_tiemposTemporales, tiempo);
+            Module1.Agregar(ref m_textosTemporales, texto);
+            Module1.Agregar(ref m_tiemposTemporales, tiempo);
             m_mutListaTemporal.ReleaseMutex();
             if (!m_pintandoTemporales)
             {
@@ -97,8 +97,8 @@ namespace Extended
         public void CancelaTextoTemporal()
         {
             m_mutListaTemporal.WaitOne();
-            Module1.br<string>(ref m_textosTemporales);
-            Module1.br<int>(ref m_tiemposTemporales);
+            Module1.QuitarPrimero(ref m_textosTemporales);
+            Module1.QuitarPrimero(ref m_tiemposTemporales);
             if (m_tiemposTemporales.Length == 0)
                 m_pintandoTemporales = false;
 
