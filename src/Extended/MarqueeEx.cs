@@ -36,21 +36,18 @@ namespace Extended
             m_textosTemporales = new string[0];
             m_tiemposTemporales = new int[0];
             m_mutListaTemporal = new Mutex(false);
-            var controlHilo = new ControlHilo();
-            m_controlMovimiento = controlHilo;
-            controlHilo.Libre = true;
+            m_controlMovimiento = new ControlHilo();
+            m_controlMovimiento.Libre = true;
             m_controlMovimiento.Funcionando = false;
             m_controlMovimiento.Porcentaje = 0;
             m_controlMovimiento.TiempoEspera = 50;
-            var controlHilo2 = new ControlHilo();
-            m_controlTiempo = controlHilo2;
-            controlHilo2.Libre = true;
+            m_controlTiempo = new ControlHilo();
+            m_controlTiempo.Libre = true;
             m_controlTiempo.Funcionando = false;
             m_controlTiempo.Porcentaje = 0;
             m_controlTiempo.TiempoEspera = 0;
             SetStyle(ControlStyles.SupportsTransparentBackColor, true);
-            var color = Color.Transparent;
-            BackColor = color;
+            BackColor = Color.Transparent;
             Paint += PintaTexto;
             SetStyle(ControlStyles.DoubleBuffer, true);
             SetStyle(ControlStyles.ResizeRedraw, true);
@@ -106,9 +103,9 @@ namespace Extended
             ResetMarquesina();
         }
 
-        private static void HiloDesplazamiento(object sender)
+        private static void HiloDesplazamiento(object estado)
         {
-            var controlHilo = (ControlHilo)sender;
+            var controlHilo = (ControlHilo)estado;
             controlHilo.Libre = false;
             if (controlHilo.Funcionando)
                 do
@@ -128,9 +125,9 @@ namespace Extended
             controlHilo.Libre = true;
         }
 
-        private static void HiloTemporizador(object sender)
+        private static void HiloTemporizador(object estado)
         {
-            var controlHilo = (ControlHilo)sender;
+            var controlHilo = (ControlHilo)estado;
             controlHilo.Libre = false;
             checked
             {
@@ -152,29 +149,24 @@ namespace Extended
 
         private void PintaTexto(object sender, PaintEventArgs e)
         {
-            PointF pointF;
+            PointF posicion;
             checked
             {
-                pointF = default;
                 var graphics = e.Graphics;
-                var sizeF = graphics.MeasureString(m_textoActual, Font);
+                var tamTexto = graphics.MeasureString(m_textoActual, Font);
                 if (m_controlMovimiento.Funcionando)
                 {
-                    var width = (float)(int)Width;
-                    var num = (float)(sizeF.Width + width);
-                    var num2 = (float)(m_controlMovimiento.Porcentaje * 0.01);
-                    num = (float)((float)(int)Width - num * (double)num2);
-                    var pointF2 = new PointF(num, 0f);
-                    pointF = pointF2;
+                    var recorrido = tamTexto.Width + Width;
+                    var fraccion = (float)(m_controlMovimiento.Porcentaje * 0.01);
+                    posicion = new PointF((float)(Width - recorrido * (double)fraccion), 0f);
                 }
                 else
                 {
-                    var pointF3 = new PointF(0f, 0f);
-                    pointF = pointF3;
+                    posicion = new PointF(0f, 0f);
                 }
 
                 SuspendLayout();
-                graphics.DrawString(m_textoActual, Font, Brushes.Black, pointF);
+                graphics.DrawString(m_textoActual, Font, Brushes.Black, posicion);
                 ResumeLayout(true);
             }
         }
@@ -183,40 +175,40 @@ namespace Extended
         {
             checked
             {
-                var num = -1;
-                SizeF empty;
+                var tiempoTemporal = -1;
+                SizeF tamTexto;
                 string textoActual;
                 var graphics = CreateGraphics();
                 if (m_pintandoTemporales)
                 {
                     m_mutListaTemporal.WaitOne();
                     textoActual = m_textosTemporales[0];
-                    num = m_tiemposTemporales[0];
+                    tiempoTemporal = m_tiemposTemporales[0];
                     m_mutListaTemporal.ReleaseMutex();
                 }
                 else
                     textoActual = m_textoPrincipal;
 
-                empty = graphics.MeasureString(textoActual, Font);
-                var cabeTexto = (float)Bounds.Width > empty.Width;
-                if (num != -1)
+                tamTexto = graphics.MeasureString(textoActual, Font);
+                var cabeTexto = Bounds.Width > tamTexto.Width;
+                if (tiempoTemporal != -1)
                 {
-                    var num2 = 10;
+                    var intentos = 10;
                     if (!m_controlTiempo.Libre)
                     {
                         m_controlTiempo.Funcionando = false;
-                        var num3 = m_controlTiempo.TiempoEspera * 1000 / 10;
-                        while (num2 > 0)
+                        var espera = m_controlTiempo.TiempoEspera * 1000 / 10;
+                        while (intentos > 0)
                         {
-                            Thread.Sleep(num3);
-                            --num2;
+                            Thread.Sleep(espera);
+                            --intentos;
                             if (m_controlTiempo.Libre)
                                 break;
                         }
                     }
 
                     m_controlTiempo.Funcionando = true;
-                    m_controlTiempo.TiempoEspera = num;
+                    m_controlTiempo.TiempoEspera = tiempoTemporal;
                 }
 
                 var controlHilo = m_controlMovimiento;
@@ -225,15 +217,14 @@ namespace Extended
                     if (cabeTexto)
                     {
                         controlHilo.Funcionando = false;
-                        var num4 = 10;
-                        controlHilo = m_controlMovimiento;
+                        var intentos = 10;
                         if (!controlHilo.Libre)
                         {
-                            var num5 = controlHilo.TiempoEspera / 10;
-                            while (num4 > 0)
+                            var espera = controlHilo.TiempoEspera / 10;
+                            while (intentos > 0)
                             {
-                                Thread.Sleep(num5);
-                                --num4;
+                                Thread.Sleep(espera);
+                                --intentos;
                                 if (m_controlMovimiento.Libre)
                                     break;
                             }
@@ -253,15 +244,14 @@ namespace Extended
                     m_textoActual = textoActual;
                     if (!cabeTexto)
                     {
-                        var num6 = 10;
-                        controlHilo = m_controlMovimiento;
+                        var intentos = 10;
                         if (!controlHilo.Libre)
                         {
-                            var num7 = controlHilo.TiempoEspera / 10;
-                            while (num6 > 0)
+                            var espera = controlHilo.TiempoEspera / 10;
+                            while (intentos > 0)
                             {
-                                Thread.Sleep(num7);
-                                --num6;
+                                Thread.Sleep(espera);
+                                --intentos;
                                 if (m_controlMovimiento.Libre)
                                     break;
                             }
@@ -275,7 +265,7 @@ namespace Extended
                         Invalidate();
                 }
 
-                if (num != -1)
+                if (tiempoTemporal != -1)
                     ThreadPool.QueueUserWorkItem(HiloTemporizador, m_controlTiempo);
             }
         }
@@ -285,10 +275,8 @@ namespace Extended
             if (!Visible)
                 return;
 
-            var handle = Handle;
-            m_controlTiempo.Hventana = handle;
-            handle = Handle;
-            m_controlMovimiento.Hventana = handle;
+            m_controlTiempo.Hventana = Handle;
+            m_controlMovimiento.Hventana = Handle;
         }
 
         protected override void WndProc(ref Message m)
