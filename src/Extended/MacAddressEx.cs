@@ -58,15 +58,14 @@ namespace Extended
                 _macBox5,
                 _macBox6
             };
-            for (var i = 0; i <= 5; i = checked(i + 1))
+            for (var i = 0; i <= 5; i++)
                 _cajas[i].Text = "0";
         }
 
         private void LiberarComponentes()
         {
-            var container = components;
-            if (container != null)
-                container.Dispose();
+            if (components != null)
+                components.Dispose();
         }
 
         private void InitializeComponent()
@@ -157,23 +156,21 @@ namespace Extended
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            var array = new int[5];
+            var puntos = new int[5];
             var graphics = e.Graphics;
-            array[0] = (_macBox5.Bounds.Left + _macBox6.Bounds.Right) / 2;
-            array[1] = (_macBox4.Bounds.Left + _macBox5.Bounds.Right) / 2;
-            array[2] = (_macBox3.Bounds.Left + _macBox4.Bounds.Right) / 2;
-            array[3] = (_macBox2.Bounds.Left + _macBox3.Bounds.Right) / 2;
-            array[4] = (_macBox1.Bounds.Left + _macBox2.Bounds.Right) / 2;
-            var num = (int)(_macBox1.Bounds.Top + _macBox1.Bounds.Height * 0.4000000059604645);
-            var num2 = (int)(_macBox1.Bounds.Top + _macBox1.Bounds.Height * 0.8999999761581421);
+            puntos[0] = (_macBox5.Bounds.Left + _macBox6.Bounds.Right) / 2;
+            puntos[1] = (_macBox4.Bounds.Left + _macBox5.Bounds.Right) / 2;
+            puntos[2] = (_macBox3.Bounds.Left + _macBox4.Bounds.Right) / 2;
+            puntos[3] = (_macBox2.Bounds.Left + _macBox3.Bounds.Right) / 2;
+            puntos[4] = (_macBox1.Bounds.Left + _macBox2.Bounds.Right) / 2;
+            var yArriba = (int)(_macBox1.Bounds.Top + _macBox1.Bounds.Height * 0.4000000059604645) - 4;
+            var yAbajo = (int)(_macBox1.Bounds.Top + _macBox1.Bounds.Height * 0.8999999761581421) - 4;
             var i = 0;
-            var num3 = num - 4;
-            var num4 = num2 - 4;
             do
             {
-                graphics.FillEllipse(Brushes.Black, array[i] - 2, num3, 4, 4);
-                graphics.FillEllipse(Brushes.Black, array[i] - 2, num4, 4, 4);
-                i = checked(i + 1);
+                graphics.FillEllipse(Brushes.Black, puntos[i] - 2, yArriba, 4, 4);
+                graphics.FillEllipse(Brushes.Black, puntos[i] - 2, yAbajo, 4, 4);
+                i++;
             }
             while (i <= 4);
             base.OnPaint(e);
@@ -182,21 +179,21 @@ namespace Extended
         private bool AjustarValor(TextBox box)
         {
             var result = false;
-            int num;
+            int valor;
             if (!string.IsNullOrEmpty(box.Text))
             {
                 try
                 {
-                    num = Convert.ToInt32(box.Text, 16);
+                    valor = Convert.ToInt32(box.Text, 16);
                 }
                 catch (FormatException)
                 {
-                    num = 0;
+                    valor = 0;
                     box.Text = "0";
                     result = true;
                 }
 
-                if (num > 255)
+                if (valor > 255)
                 {
                     box.Text = "FF";
                     return true;
@@ -215,40 +212,39 @@ namespace Extended
 
         private void _macBox_KeyUp(object sender, KeyEventArgs e)
         {
-            var num = 0;
+            var ncaja = 0;
             var length = _cajas.Length;
             if (0 < length)
             {
-                while (_cajas[num] != (Control)sender)
+                while (_cajas[ncaja] != sender)
                 {
-                    num = checked(num + 1);
-                    if (num >= length)
+                    ncaja++;
+                    if (ncaja >= length)
                         break;
                 }
             }
 
-            if (_cajas[num].Text == string.Empty)
+            if (_cajas[ncaja].Text == string.Empty)
                 return;
 
             if (e.KeyCode != Keys.Space && (e.KeyCode != Keys.Decimal && e.KeyCode != Keys.OemPeriod))
                 return;
 
-            int num2;
+            int siguiente;
             if (e.Shift)
-                num2 = checked(num - 1);
+                siguiente = ncaja - 1;
             else
-                num2 = checked(num + 1);
+                siguiente = ncaja + 1;
 
-            if (num2 < 0 || num2 > 5)
+            if (siguiente < 0 || siguiente > 5)
                 return;
 
-            _cajas[num2].Focus();
-            _cajas[num2].SelectAll();
+            _cajas[siguiente].Focus();
+            _cajas[siguiente].SelectAll();
         }
 
         private void _macBox_KeyPress(object sender, KeyPressEventArgs e)
         {
-            var textBox = (TextBox)sender;
             if (!EsCharHex(e.KeyChar))
             {
                 if (char.IsControl(e.KeyChar))
@@ -271,13 +267,13 @@ namespace Extended
             var num = 0;
             while (textBox != _cajas[num])
             {
-                num = checked(num + 1);
+                num++;
                 if (num >= 6)
                     break;
             }
 
-            num = checked(num + 1);
-            if (checked((uint)num) > 5U)
+            num++;
+            if (num > 5)
                 return;
 
             if (!AjustarValor(textBox))
@@ -295,22 +291,22 @@ namespace Extended
         private string[] ParseMAC(string str)
         {
             var esValida = true;
-            var array = new[]
+            var separadores = new[]
             {
                 ':',
                 '.',
                 '-'
             };
-            var array2 = str.Split(array);
-            if (array2.Length == 6)
+            var partes = str.Split(separadores);
+            if (partes.Length == 6)
             {
-                var num = 0;
-                while (esValida && num < 6)
+                var i = 0;
+                while (esValida && i < 6)
                 {
                     try
                     {
-                        var num2 = Convert.ToInt32(array2[num], 16);
-                        if (num2 < 0 || num2 > 255)
+                        var valor = Convert.ToInt32(partes[i], 16);
+                        if (valor < 0 || valor > 255)
                             esValida = false;
                     }
                     catch (Exception)
@@ -318,13 +314,13 @@ namespace Extended
                         esValida = false;
                     }
 
-                    num = checked(num + 1);
+                    i++;
                 }
 
                 if (!esValida)
                     return null;
 
-                return array2;
+                return partes;
             }
 
             return null;
@@ -337,14 +333,14 @@ namespace Extended
 
         public bool SetMAC(string cadena)
         {
-            var mAC = ParseMAC(cadena);
-            if (mAC != null)
+            var partes = ParseMAC(cadena);
+            if (partes != null)
             {
                 var i = 0;
                 do
                 {
-                    _cajas[i].Text = mAC[i].ToUpper();
-                    i = checked(i + 1);
+                    _cajas[i].Text = partes[i].ToUpper();
+                    i++;
                 }
                 while (i <= 5);
                 _cajas[0].Focus();
@@ -365,17 +361,14 @@ namespace Extended
 
         public string GetMAC()
         {
-            var result = string.Empty;
             var i = 0;
             do
             {
                 AjustarValor(_cajas[i]);
-                i = checked(i + 1);
+                i++;
             }
             while (i <= 5);
-            var args = new object[6] {_cajas[0].Text.PadLeft(2, '0'), _cajas[1].Text.PadLeft(2, '0'), _cajas[2].Text.PadLeft(2, '0'), _cajas[3].Text.PadLeft(2, '0'), _cajas[4].Text.PadLeft(2, '0'), _cajas[5].Text.PadLeft(2, '0')};
-            result = string.Format("{0:X2}:{1:X2}:{2:X2}:{3:X2}:{4:X2}:{5:X2}", args);
-            return result;
+            return string.Format("{0:X2}:{1:X2}:{2:X2}:{3:X2}:{4:X2}:{5:X2}", _cajas[0].Text.PadLeft(2, '0'), _cajas[1].Text.PadLeft(2, '0'), _cajas[2].Text.PadLeft(2, '0'), _cajas[3].Text.PadLeft(2, '0'), _cajas[4].Text.PadLeft(2, '0'), _cajas[5].Text.PadLeft(2, '0'));
         }
 
         public int GetMACnum(int bloque)
