@@ -101,23 +101,23 @@ namespace Extended
         {
             get
             {
-                return ((int)Math.Round(Math.Floor(((double)_incAnimacion) * 100.0D * 10.0D)) * 2);
+                return ((int)Math.Floor(_incAnimacion * 100.0D * 10.0D) * 2);
             }
             set
             {
                 if (value <= 1000 && value >= 100)
                 {
-                    _incAnimacion = ((int)Math.Round(Math.Floor(100.0D / ((double)(value / 10)))) * 2);
+                    _incAnimacion = ((int)Math.Floor(100.0D / (value / 10)) * 2);
                 }
                 else
                 {
                     if (value < 100)
                     {
-                        _incAnimacion = ((int)Math.Round(Math.Floor(10.0D)) * 2);
+                        _incAnimacion = 10 * 2;
                     }
                     if (value > 1000)
                     {
-                        _incAnimacion = ((int)Math.Round(Math.Floor(1.0D)) * 2);
+                        _incAnimacion = 1 * 2;
                     }
                 }
                 
@@ -153,7 +153,7 @@ namespace Extended
         {
             OnImagenCambio(false);
         }
-        private void OnImagenCambio( [MarshalAs(UnmanagedType.U1)] bool invalidar)
+        private void OnImagenCambio(bool invalidar)
         {
             Rectangle rvis = this.ClientRectangle;
             double scale;
@@ -238,8 +238,7 @@ namespace Extended
         {
             if (_controlAnimacion.Funcionando)
             {
-                IntPtr ventana = this.Handle;
-                _controlAnimacion.Hventana = ventana;
+                _controlAnimacion.Hventana = this.Handle;
             }
         }
 
@@ -285,7 +284,6 @@ namespace Extended
         {
             if (_controlAnimacion.Libre)
             {
-                IntPtr ventana;
                 _imgAnterior = _imagen;
 
                 Rectangle recImg = GetImagenRect(false);
@@ -297,8 +295,7 @@ namespace Extended
 
                 //Establecer los Argumentos para la animacion
                 _controlAnimacion = new ControlHilo();
-                ventana = this.Handle;
-                _controlAnimacion.Hventana = ventana;
+                _controlAnimacion.Hventana = this.Handle;
 
                 _controlAnimacion.Porcentaje = 100;
                 _controlAnimacion.TiempoEspera = 10;
@@ -386,7 +383,7 @@ namespace Extended
             }
         }
 
-        public Rectangle GetImagenRect([MarshalAs(UnmanagedType.U1)] bool includePadding)
+        public Rectangle GetImagenRect(bool includePadding)
         {
             Rectangle r, recCli;
             Image img;
@@ -427,13 +424,13 @@ namespace Extended
             return GetImagenRect(false);
         }
 
-        protected void raise_FinTransicion(Object value0, EventArgs value1)
+        protected void raise_FinTransicion(Object sender, EventArgs e)
         {
 			EventHandler finTransicionEvent;
 			
 			finTransicionEvent = this.FinTransicion;
             if (finTransicionEvent != null) {
-                finTransicionEvent(value0, value1);
+                finTransicionEvent(sender, e);
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
-using System.Runtime.InteropServices;
 
 namespace Extended
 {
@@ -59,8 +58,7 @@ namespace Extended
             }
         }
 
-        protected override void Dispose(
-            [MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
@@ -148,7 +146,6 @@ namespace Extended
 
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool AjustarValor(TextBox box)
         {
             int valor;
@@ -290,7 +287,6 @@ namespace Extended
             return null;
         }
         
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool SetIP(string cadena)
         {
             string[] partes = this.ParseIP(cadena);
@@ -320,7 +316,6 @@ namespace Extended
         }
         public string GetIP()
         {
-            object[] objArray;
             int index = 0;
             do
             {
@@ -328,12 +323,7 @@ namespace Extended
                 index++;
             }
             while (index < 4);
-            objArray = new object[4];
-            objArray[0] = this._cajas[0].Text;
-            objArray[1] = this._cajas[1].Text;
-            objArray[2] = this._cajas[2].Text;
-            objArray[3] = this._cajas[3].Text;
-            return string.Format("{0}.{1}.{2}.{3}", objArray);
+            return string.Format("{0}.{1}.{2}.{3}", this._cajas[0].Text, this._cajas[1].Text, this._cajas[2].Text, this._cajas[3].Text);
         }
 
         public int GetIPnum(int bloque)
@@ -354,13 +344,13 @@ namespace Extended
 			raise_ValueChanged(this, new EventArgs());
 		}
 
-        protected void raise_ValueChanged(Object value0, EventArgs value1)
+        protected void raise_ValueChanged(Object sender, EventArgs e)
         {
             EventHandler eh;
             eh = this.ValueChanged;
             if (eh != null)
             {
-                eh(value0, value1);
+                eh(sender, e);
             }
         }
         #endregion
