@@ -45,7 +45,7 @@ namespace Extended
 
 			this._editandoTrackbar = false;
 
-			this._estadoSelector = Extended.TimePickerEx.SELECTOR_NONE;
+			this._estadoSelector = SELECTOR_NONE;
 
 			this._lbFinSelector.Location = new Point(_panelSelector.Width - this._lbFinSelector.Width, _panelSelector.Height - this._lbFinSelector.Height);
 			this._lbInicioSelector.Location = new Point(0, _panelSelector.Height - this._lbInicioSelector.Height);
@@ -222,19 +222,19 @@ namespace Extended
 			{
 				switch (modo)
 				{
-					case Extended.TimePickerEx.SELECTOR_HORAS:
+					case SELECTOR_HORAS:
 						this._trackSelector.Maximum = 23;
 						this._lbFinSelector.Text = "23";
 						this._trackSelector.TickFrequency = 2;
 						break;
 
-					case Extended.TimePickerEx.SELECTOR_MINUTOS:
+					case SELECTOR_MINUTOS:
 						this._trackSelector.Maximum = 59;
 						this._lbFinSelector.Text = "59";
 						this._trackSelector.TickFrequency = 5;
 						break;
 
-					case Extended.TimePickerEx.SELECTOR_SEGUNDOS:
+					case SELECTOR_SEGUNDOS:
 						this._trackSelector.Maximum = 59;
 						this._lbFinSelector.Text = "59";
 						this._trackSelector.TickFrequency = 5;
@@ -248,7 +248,7 @@ namespace Extended
 				this._trackSelector.Value = valor;
 				this._editandoTrackbar = false;
 
-				if (this._estadoSelector == Extended.TimePickerEx.SELECTOR_NONE)
+				if (this._estadoSelector == SELECTOR_NONE)
 				{
 					this.TopLevelControl.Controls.Add(this._panelSelector);
 					Point pto = this.Parent.PointToScreen(this.Location);
@@ -264,11 +264,11 @@ namespace Extended
 		}
 		public void OcultarSelector()
 		{
-			if ((!this._usandoSelector) && (_estadoSelector != Extended.TimePickerEx.SELECTOR_NONE))
+			if ((!this._usandoSelector) && (_estadoSelector != SELECTOR_NONE))
 			{
 				this._panelSelector.Visible = false;
 				this.TopLevelControl.Controls.Remove(this._panelSelector);
-				this._estadoSelector = Extended.TimePickerEx.SELECTOR_NONE;
+				this._estadoSelector = SELECTOR_NONE;
 			}
 		}
 
@@ -354,15 +354,15 @@ namespace Extended
 			this._tBoxSegundos.Text = String.Format("{0:D2}",this._segundos);
 			switch (this._estadoSelector)
 			{
-				case Extended.TimePickerEx.SELECTOR_HORAS:
+				case SELECTOR_HORAS:
 					this._trackSelector.Value = this._horas;
 					break;
 
-				case Extended.TimePickerEx.SELECTOR_MINUTOS:
+				case SELECTOR_MINUTOS:
 					this._trackSelector.Value = this._minutos;
 					break;
 
-				case Extended.TimePickerEx.SELECTOR_SEGUNDOS:
+				case SELECTOR_SEGUNDOS:
 					this._trackSelector.Value = this._segundos;
 					break;
 			}
@@ -374,17 +374,17 @@ namespace Extended
 			{
 				switch (this._estadoSelector)
 				{
-					case Extended.TimePickerEx.SELECTOR_HORAS:
+					case SELECTOR_HORAS:
 						this._horas = (ushort)this._trackSelector.Value;
 						this._tBoxHoras.Text =this._trackSelector.Value.ToString("D2");
 						break;
 
-					case Extended.TimePickerEx.SELECTOR_MINUTOS:
+					case SELECTOR_MINUTOS:
 						this._minutos = (ushort)this._trackSelector.Value;
 						this._tBoxMinutos.Text = this._trackSelector.Value.ToString("D2");
 						break;
 
-					case Extended.TimePickerEx.SELECTOR_SEGUNDOS:
+					case SELECTOR_SEGUNDOS:
 						this._segundos = (ushort)this._trackSelector.Value;
 						this._tBoxSegundos.Text = this._trackSelector.Value.ToString("D2");
 						break;
@@ -470,11 +470,11 @@ namespace Extended
 		{
 			this.RecopilaDatos();
 			if (sender == this._tBoxHoras)
-				this.MostrarSelector(Extended.TimePickerEx.SELECTOR_HORAS, this._horas);
+				this.MostrarSelector(SELECTOR_HORAS, this._horas);
 			else if (sender == this._tBoxMinutos)
-				this.MostrarSelector(Extended.TimePickerEx.SELECTOR_MINUTOS, this._minutos);
+				this.MostrarSelector(SELECTOR_MINUTOS, this._minutos);
 			else if (sender == this._tBoxSegundos)
-				this.MostrarSelector(Extended.TimePickerEx.SELECTOR_SEGUNDOS, this._segundos);
+				this.MostrarSelector(SELECTOR_SEGUNDOS, this._segundos);
 		}
 		public void OnTimeBoxValueChanged(TextBox sender)
 		{
