@@ -87,16 +87,15 @@ namespace Extended
 						if (this.Dock != DockStyle.Fill)
 							ancho = this.m_realSize;
 						else ancho = 0;
-						float tmp;
-						tmp =(float)(ancho /((float)time));
+						float speed = ancho / time;
 
 						this.m_multTime = 0;
 						do
 						{
-							tmp = tmp * 10;
+							speed = speed * 10;
 							this.m_multTime++;
-						} while ((Convert.ToInt32(tmp) == 0) && (ancho > 0));
-						this.m_speed = Convert.ToInt32(tmp);
+						} while ((Convert.ToInt32(speed) == 0) && (ancho > 0));
+						this.m_speed = Convert.ToInt32(speed);
 					}
 
 					if ((time == 0) || (this.m_realSize == 0))
@@ -207,26 +206,17 @@ namespace Extended
 				{
 					if ((this.Nodes[i].Level == 0) || (this.Nodes[i].Nodes.Count > 0))
 					{
-						int tmpValue;
+						int imageIndex;
 						if (this.Nodes[i].IsExpanded)
 						{
-							tmpValue = this.m_openImageKey;
+							imageIndex = this.m_openImageKey;
 						}
 						else
 						{
-							tmpValue = this.m_closeImageKey;
+							imageIndex = this.m_closeImageKey;
 						}
-						this.Nodes[i].ImageIndex = tmpValue;
-
-						if (this.Nodes[i].IsExpanded)
-						{
-							tmpValue = this.m_openImageKey;
-						}
-						else
-						{
-							tmpValue = this.m_closeImageKey;
-						}
-						this.Nodes[i].SelectedImageIndex = tmpValue;
+						this.Nodes[i].ImageIndex = imageIndex;
+						this.Nodes[i].SelectedImageIndex = imageIndex;
 						ok = true;
 					}
 				}
